@@ -1,0 +1,7 @@
+namespace VeltaTo
+{
+    public partial class Logout
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
