@@ -1,6 +1,6 @@
 using System.Web;
-using APS400nDochazka.Core;
-using APS400nAdministrator.Core;
+using GARMENIX400nDochazka.Core;
+using GARMENIX400nAdministrator.Core;
 
 namespace VeltaTo
 {

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using APS400nAdministrator.Database;
-using APS400nAdministrator.Core;
-using APS400nDochazka.Core;
+using GARMENIX400nAdministrator.Database;
+using GARMENIX400nAdministrator.Core;
+using GARMENIX400nDochazka.Core;
 using System.Data.SqlClient;
-using Messages;
 
 namespace VeltaTo
 {
@@ -185,7 +184,7 @@ namespace VeltaTo
             persons = persons.OrderBy(p => p.Family).ThenBy(p => p.Name).ToList();
             try
             {
-                using (SqlConnection connection = new SqlConnection(Foundation.Cfg.APSConnectionString))
+                using (SqlConnection connection = new SqlConnection(Foundation.Cfg.GARMENIXConnectionString))
                 {
                     connection.Open();
                     SqlCommand cmd = connection.CreateCommand();
@@ -214,9 +213,6 @@ namespace VeltaTo
                             {
                                 record.Status = statuses.Find(s => s.Id == reader.GetInt32(2));
                             }
-                            // The Status is always rebuilt from columns 2 to 5 here, replacing
-                            // whatever the lookup above assigned.
-                            record.Status = new IDStatus(reader.GetInt32(2), reader.GetString(3), String.Empty, String.Empty, 0, reader.GetString(5), reader.GetString(4), IDStatus.AccountFlag.None, 0, 0, 0, IDStatus.TermFlag.None);
                         }
                         reader.Close();
                         list.Add(record);
@@ -247,7 +243,7 @@ namespace VeltaTo
             {
                 List<IDStatus> statuses = GetIDStatusList(database);
                 IDPerson person = database.LoadIDPersonShort(userId);
-                using (SqlConnection connection = new SqlConnection(Foundation.Cfg.APSConnectionString))
+                using (SqlConnection connection = new SqlConnection(Foundation.Cfg.GARMENIXConnectionString))
                 {
                     connection.Open();
                     SqlCommand cmd = connection.CreateCommand();
@@ -272,9 +268,6 @@ namespace VeltaTo
                         {
                             record.Status = statuses.Find(s => s.Id == reader.GetInt32(2));
                         }
-                        // The Status is always rebuilt from the row, replacing the lookup result
-                        // set just above.
-                        record.Status = new IDStatus(reader.GetInt32(2), reader.GetString(3), String.Empty, String.Empty, 0, reader.GetString(5), reader.GetString(4), IDStatus.AccountFlag.None, 0, 0, 0, IDStatus.TermFlag.None);
                         list.Add(record);
                     }
                     reader.Close();

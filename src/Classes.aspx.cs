@@ -5,12 +5,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using APS.Translation.Core;
+using GARMENIX.Translation.Core;
 using VeltaTo;
-using APS400nDochazka.Core;
-using APS400nAdministrator.Core;
-using APS400nAdministrator.Database;
-using Messages;
+using GARMENIX400nDochazka.Core;
+using GARMENIX400nAdministrator.Core;
+using GARMENIX400nAdministrator.Database;
 using Foundation;
 
 namespace VeltaTo
@@ -24,11 +23,11 @@ namespace VeltaTo
         /// <summary>
         /// Strings container for display strings
         /// </summary>
-        private StringsContainer container = new StringsContainer(CommonResources.WebTranslationAppName(), "Classes", Foundation.Cfg.DefaultLanguage, Foundation.Cfg.APSConnectionString);
+        private StringsContainer container = new StringsContainer(CommonResources.WebTranslationAppName(), "Classes", Foundation.Cfg.DefaultLanguage, Foundation.Cfg.GARMENIXConnectionString);
         /// <summary>
         /// Common strings container
         /// </summary>
-        private StringsContainer generalContainer = new StringsContainer(CommonResources.WebTranslationAppName(), "General", Foundation.Cfg.DefaultLanguage, Foundation.Cfg.APSConnectionString);
+        private StringsContainer generalContainer = new StringsContainer(CommonResources.WebTranslationAppName(), "General", Foundation.Cfg.DefaultLanguage, Foundation.Cfg.GARMENIXConnectionString);
         /// <summary>
         /// String containing error when minimal database version in not fulfilled
         /// </summary>
@@ -98,7 +97,7 @@ namespace VeltaTo
                 generalContainer.Load();
 
                 rsMinDatabaseVersionFailed = generalContainer.GetValue("MinDatabaseVersionFailed");
-                rsMinAPSServerVersionFailed = generalContainer.GetValue("MinAPSServerVersionFailed");
+                rsMinAPSServerVersionFailed = generalContainer.GetValue("MinGARMENIXServerVersionFailed");
                 rsLicFail = generalContainer.GetValue("LicFail");
                 rsInsufficientAccessRights = generalContainer.GetValue("InsufficientAccessRights");
                 rsSignOut = generalContainer.GetValue("Logout");
@@ -122,7 +121,7 @@ namespace VeltaTo
             {
                 // The same result is queried three times, once per flag.
                 DBVersionSufficient = DatabaseCfg.GetLltResult().DBVersionSufficient;
-                APSServerVersionSufficient = DatabaseCfg.GetLltResult().APSServerVersionSufficient;
+                APSServerVersionSufficient = DatabaseCfg.GetLltResult().GARMENIXServerVersionSufficient;
                 LicensesSufficient = DatabaseCfg.GetLltResult().LicensesSufficient;
             }
             catch (Exception ex)
@@ -146,7 +145,7 @@ namespace VeltaTo
                 Response.Redirect("Default.aspx");
             }
             // open database
-            IDDatabase database = new IDDatabase(Foundation.Cfg.APSConnectionString, false);
+            IDDatabase database = new IDDatabase(Foundation.Cfg.GARMENIXConnectionString, false);
             database.Open();
 
             // load logged user

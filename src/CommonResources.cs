@@ -1,5 +1,5 @@
 using System.Data.SqlClient;
-using APS.Translation.Core;
+using GARMENIX.Translation.Core;
 using Foundation;
 
 namespace VeltaTo
@@ -23,7 +23,7 @@ namespace VeltaTo
             try
             {
                 // loading strings container
-                StringsContainer menuContainer = new StringsContainer(CommonResources.WebTranslationAppName(), "Menu", Foundation.Cfg.DefaultLanguage, Foundation.Cfg.APSConnectionString);
+                StringsContainer menuContainer = new StringsContainer(CommonResources.WebTranslationAppName(), "Menu", Foundation.Cfg.DefaultLanguage, Foundation.Cfg.GARMENIXConnectionString);
                 menuContainer.Load();
                 rsUser = menuContainer.GetValue("User");
                 rsClasses = menuContainer.GetValue("Classes");
@@ -51,7 +51,7 @@ namespace VeltaTo
         /// <returns></returns>
         public static string ApplicationDisplayName()
         {
-            return $"APS Administrator.ST";
+            return $"GARMENIX Administrator.ST";
         }
         /// <summary>
         /// Returns the name of the application for which are text translation strings stored in database
@@ -61,7 +61,7 @@ namespace VeltaTo
         {
             // This name keys the translation strings in the database and differs from the display
             // name, which contains a space.
-            return $"APSAdministrator.ST";
+            return $"GARMENIXAdministrator.ST";
         }
         /// <summary>
         /// Returns the name of the form which contains the strings for Options section
