@@ -52,13 +52,10 @@ namespace Foundation
         public static int SaveNewLoginName(string loginName, string retype, IDPerson person, Page page, out string error)
         {
             error = String.Empty;
-            if (loginName != retype)
+            int check = CheckEntries(loginName, retype);
+            if (check != 0)
             {
-                return 1;
-            }
-            if (loginName.Length < MinLength)
-            {
-                return 2;
+                return check;
             }
             try
             {
@@ -84,13 +81,10 @@ namespace Foundation
         public static int SaveNewPassword(string password, string retype, IDPerson person, out string error)
         {
             error = String.Empty;
-            if (password != retype)
+            int check = CheckEntries(password, retype);
+            if (check != 0)
             {
-                return 1;
-            }
-            if (password.Length < MinLength)
-            {
-                return 2;
+                return check;
             }
             try
             {
@@ -103,6 +97,12 @@ namespace Foundation
                 error = ex.Message;
                 return 3;
             }
+        }
+
+        /// <summary>0 the two entries agree and are long enough, 1 they differ, 2 shorter than 5.</summary>
+        private static int CheckEntries(string value, string retype)
+        {
+            return value != retype ? 1 : value.Length < MinLength ? 2 : 0;
         }
 
         /// <summary>The password as LoginHeslo holds it: the SHA1 hash in Base64 when PasswordHashed is set.</summary>
