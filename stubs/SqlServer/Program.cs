@@ -235,10 +235,6 @@ static class Program
     static byte[] Execute(string sql, List<KeyValuePair<string, object>> parameters)
     {
         MemoryStream reply = new MemoryStream();
-        if (sql.TrimStart().StartsWith("set ", StringComparison.OrdinalIgnoreCase))
-        {
-            return Done(0, 0, 0);
-        }
         lock (Gate)
         {
             try
