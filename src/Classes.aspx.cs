@@ -178,10 +178,9 @@ namespace VeltaTo
             }
             // Start to display actual information
             List<IDStatus> Statuses = App.GetIDStatusList(database);
-            // LoggedUser.Id is read here, before the null check on LoggedUser just below.
-            List<IDFolder> Classes = App.GetClassesList(LoggedUser.Id, database);
             if (LoggedUser != null)
             {
+                List<IDFolder> Classes = App.GetClassesList(LoggedUser.Id, database);
                 // ****** Displaying common forms for high view ports **********
                 TopNavBar.Text = Foundation.CommonResources.GetTopNavBar(LoggedUser.ToString(), rsSignOut, CommonResources.ApplicationDisplayName());
                 HeadContent.Text = Foundation.CommonResources.GetHeadContent(rsAppTitle);

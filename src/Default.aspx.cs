@@ -155,7 +155,7 @@ namespace VeltaTo
             database.LoggedInUser = user;
 
             // Output requested user
-            Int32 requestedUserId = user.Id;
+            Int32 requestedUserId = (user != null) ? user.Id : -1;
             if (Request.Params["UserId"] != null)
             {
                 try
@@ -166,7 +166,7 @@ namespace VeltaTo
             }
 
             Boolean authorized = true;
-            if (requestedUserId != user.Id)
+            if (user != null && requestedUserId != user.Id)
             {
                 // kontrola oprávnění
                 if (!bLicensesSufficient)

@@ -39,7 +39,7 @@ namespace VeltaTo
         public static void Redirect(HttpResponse response, Int32 timeout, String targetUrl, String title, String text, InfoTypes type)
         {
             response.Redirect(String.Format("Info.aspx?Timeout={0}&TargetUrl={1}&Title={2}&Text={3}&Type={4}"
-                                    , timeout.ToString(), targetUrl, title, text, type.ToString()));
+                                    , timeout.ToString(), targetUrl, HttpUtility.UrlEncode(title), HttpUtility.UrlEncode(text), type.ToString()));
         }
 
         public static void Redirect(HttpResponse response, Int32 timeout, String targetUrl, String text, InfoTypes type)
@@ -51,7 +51,7 @@ namespace VeltaTo
                 generalContainer.Load();
 
                 strRedirectTo = String.Format("Info.aspx?Timeout={0}&TargetUrl={1}&Title={2}&Text={3}&Type={4}"
-                                    , timeout.ToString(), targetUrl, generalContainer.GetValue(type.ToString()), text, type.ToString());
+                                    , timeout.ToString(), targetUrl, HttpUtility.UrlEncode(generalContainer.GetValue(type.ToString())), HttpUtility.UrlEncode(text), type.ToString());
             }
             catch
             {

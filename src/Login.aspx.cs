@@ -103,9 +103,15 @@ namespace VeltaTo
             command.Parameters.AddWithValue("@LoginHeslo", hashedPassword);
 
             conn.Open();
-            Object result = command.ExecuteScalar();
-
-            conn.Close();
+            Object result = null;
+            try
+            {
+                result = command.ExecuteScalar();
+            }
+            finally
+            {
+                conn.Close();
+            }
 
             if (result is int)
             {

@@ -157,6 +157,11 @@ namespace VeltaTo
                 Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", string.Format(rsMinDatabaseVersionFailed, 73), Info.InfoTypes.LowDBVersion);
             }
 
+            if (garmenixServerVersionSuffici == false)
+            {
+                Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", rsMinGARMENIXServerVersionFailed, Info.InfoTypes.LowDBVersion);
+            }
+
             if (licensesSufficient == false)
             {
                 //== If the doongle is no longer present redirect to the login page

@@ -61,6 +61,21 @@ namespace VeltaTo.Tests
         }
 
         [Fact]
+        public void MonthOfALoginNameChangedElsewhereSendsToLogout()
+        {
+            Site site = Site.LoggedIn("employee", "employee1");
+            Site.Execute("update Osoby set LoginJmeno = @LoginJmeno where IDOsoba = @IDOsoba", "@LoginJmeno", "employee2", "@IDOsoba", 4);
+            try
+            {
+                Assert.EndsWith("Logout.aspx", site.Get("Default.aspx").Location);
+            }
+            finally
+            {
+                Site.Execute("update Osoby set LoginJmeno = @LoginJmeno where IDOsoba = @IDOsoba", "@LoginJmeno", "employee", "@IDOsoba", 4);
+            }
+        }
+
+        [Fact]
         public void NextMovesFromDecemberToJanuaryOfTheNextYear()
         {
             Site site = Site.LoggedIn("employee", "employee1").Get("Default.aspx?Month=12&Year=2026");
