@@ -81,7 +81,7 @@ namespace VeltaTo
         {
             //== Initialize
             bool dbVersionSufficient     = false;
-            bool garmenixServerVersionSuffici = false;
+            bool garmenixServerVersionSufficient = false;
             bool licensesSufficient      = false;
             
             try
@@ -136,13 +136,13 @@ namespace VeltaTo
                 return;
             }
 
-            //== Verify database and server version and doongle
+            //== Verify database and server version and dongle
             try
             {
                 // Each property reads from a separate GetLltResult call. Any exception from them
                 // redirects the user instead of rendering the page.
                 dbVersionSufficient     = DatabaseCfg.GetLltResult().DBVersionSufficient;
-                garmenixServerVersionSuffici = DatabaseCfg.GetLltResult().GARMENIXServerVersionSufficient;
+                garmenixServerVersionSufficient = DatabaseCfg.GetLltResult().GARMENIXServerVersionSufficient;
                 licensesSufficient      = DatabaseCfg.GetLltResult().LicensesSufficient;
             }
             catch (Exception ex)
@@ -157,14 +157,14 @@ namespace VeltaTo
                 Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", string.Format(rsMinDatabaseVersionFailed, 73), Info.InfoTypes.LowDBVersion);
             }
 
-            if (garmenixServerVersionSuffici == false)
+            if (garmenixServerVersionSufficient == false)
             {
                 Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", rsMinGARMENIXServerVersionFailed, Info.InfoTypes.LowDBVersion);
             }
 
             if (licensesSufficient == false)
             {
-                //== If the doongle is no longer present redirect to the login page
+                //== If the dongle is no longer present redirect to the login page
                 Response.Redirect("Default.aspx");
             }
 
@@ -173,12 +173,12 @@ namespace VeltaTo
             db.Open();
 
             //== Get logged user data
-            IDPerson lId = null;
+            IDPerson loggedPerson = null;
             try
             {
                 // A null result means no logged-in user could be resolved, and the else branch
                 // below sends the user to Logout.aspx.
-                lId = Foundation.App.GetLoggedInUserData(this, db);
+                loggedPerson = Foundation.App.GetLoggedInUserData(this, db);
             }
             catch (Exception ex)
             {
@@ -187,9 +187,9 @@ namespace VeltaTo
             }
 
             //== Verify the result
-            if (lId != null)
+            if (loggedPerson != null)
             {
-                TopNavBar.Text = Foundation.CommonResources.GetTopNavBar(lId.ToString(), rsSignOut, CommonResources.ApplicationDisplayName());
+                TopNavBar.Text = Foundation.CommonResources.GetTopNavBar(loggedPerson.ToString(), rsSignOut, CommonResources.ApplicationDisplayName());
                 HeadContent.Text = Foundation.CommonResources.GetHeadContent(rsAppTitle);
                 MobileNavbar.Text = Foundation.CommonResources.GetMobileNavBar(CommonResources.GetMenuItems(), Foundation.CommonResources.OptionsString(CommonResources.WebTranslationAppName(), CommonResources.WebTranslationOptionsFrmName()));
                 SideNavBar.Text = Foundation.CommonResources.GetSideNavBar(CommonResources.GetMenuItems());
@@ -208,14 +208,14 @@ namespace VeltaTo
                     <h4>{1} {2}</h4>
                 </div>
             </div>
-                                    ", rsUserSetting, rsUserSettingUser, lId.ToString());
+                                    ", rsUserSetting, rsUserSettingUser, loggedPerson.ToString());
 
                 SubHeadCurrentPassword.Text = Foundation.CommonResources.GetHeading(rsCurrentPasswordHeader, 5, false);              
 
-                Label lblLoginNameCurrent  = Foundation.CommonResources.GetLabelWithTooltip(rsCurrentPassword, rsCurrentPasswordTooltip);
+                Label lblCurrentPassword  = Foundation.CommonResources.GetLabelWithTooltip(rsCurrentPassword, rsCurrentPasswordTooltip);
                 // Labels added by code are not kept between requests, so they are created again on
                 // every load, postbacks included.
-                phCurrentPasswordWithToolTip.Controls.Add(lblLoginNameCurrent);
+                phCurrentPasswordWithToolTip.Controls.Add(lblCurrentPassword);
                 tbCurrentPassword.Attributes.Add("placeholder", rsCurrentPasswordTextBoxTooltip);
 
                 SubHeadLoginName.Text = Foundation.CommonResources.GetHeading(rsLoginNameHeader, 5, false);
