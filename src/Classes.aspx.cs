@@ -133,7 +133,7 @@ namespace VeltaTo
             {
                 // The format argument fills the {0} placeholder with the required database version
                 // shown to the user.
-                Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", String.Format(rsMinDatabaseVersionFailed, 73), Info.InfoTypes.LowDBVersion);
+                Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", String.Format(rsMinDatabaseVersionFailed, DatabaseCfg.MinDBVersion), Info.InfoTypes.LowDBVersion);
             }
             if (!APSServerVersionSufficient)
             {

@@ -154,7 +154,7 @@ namespace VeltaTo
             {
                 // The format puts the number into {0} of the translated text, for example "...
                 // less than required (73) ...".
-                Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", string.Format(rsMinDatabaseVersionFailed, 73), Info.InfoTypes.LowDBVersion);
+                Info.Redirect(Response, Foundation.Cfg.DefaultErrorTimeout, "Default.aspx", string.Format(rsMinDatabaseVersionFailed, DatabaseCfg.MinDBVersion), Info.InfoTypes.LowDBVersion);
             }
 
             if (garmenixServerVersionSufficient == false)
