@@ -227,12 +227,12 @@ namespace VeltaTo
                         MainContent.Controls.Add(hl);
 
                         LinkButton Link = new LinkButton();
-                        Link.Click += new EventHandler(y_Click);
+                        Link.Click += new EventHandler(personButton_Click);
                         // Family name is upper-cased and both names are HTML-encoded because they
                         // are written into markup.
                         Link.Text = $"{HttpUtility.HtmlEncode(record.Person.Family.ToUpper())} {HttpUtility.HtmlEncode(record.Person.Name)}";
                         Link.CssClass = "button radius expand";
-                        // The person id is kept on the button so that y_Click can tell which
+                        // The person id is kept on the button so that personButton_Click can tell which
                         // person was chosen.
                         Link.Attributes.Add("UserId", record.Person.Id.ToString());
                         MainContent.Controls.Add(Link);
@@ -309,7 +309,7 @@ namespace VeltaTo
                         MainContent.Controls.Add(hl);
 
                         LinkButton Link = new LinkButton();
-                        Link.Click += new EventHandler(x_Click);
+                        Link.Click += new EventHandler(classButton_Click);
                         // The button shows the class name with its member count, for example
                         // "Sales (12)".
                         Link.Text = $"{HttpUtility.HtmlEncode(Classes[ix].Name)} ({database.GetPersonsCount(Classes[ix])})";
@@ -355,7 +355,7 @@ namespace VeltaTo
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void x_Click(object sender, EventArgs e)
+        private void classButton_Click(object sender, EventArgs e)
         {
             int ClassId = -1;
             try
@@ -380,7 +380,7 @@ namespace VeltaTo
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void y_Click(object sender, EventArgs e)
+        private void personButton_Click(object sender, EventArgs e)
         {
             int UserId = -1;
             try

@@ -249,7 +249,7 @@ namespace VeltaTo
                         HeadingPlaceHolder.Controls.Add(lt);
 
                         LinkButton lbPrevious = new LinkButton();
-                        lbPrevious.Click += new System.EventHandler(this.x_Click);
+                        lbPrevious.Click += new System.EventHandler(this.monthButton_Click);
                         lbPrevious.Text = rsPrevious;
                         lbPrevious.CssClass = "button secondary tiny";
                         lbPrevious.Attributes.Add("UserId", requestedUserId.ToString());
@@ -273,7 +273,7 @@ namespace VeltaTo
                         HeadingPlaceHolder.Controls.Add(lt);
 
                         LinkButton lbNext = new LinkButton();
-                        lbNext.Click += new System.EventHandler(this.x_Click);
+                        lbNext.Click += new System.EventHandler(this.monthButton_Click);
                         lbNext.Text = rsNext;
                         lbNext.CssClass = "button secondary tiny";
                         lbNext.Attributes.Add("UserId", requestedUserId.ToString());
@@ -395,7 +395,7 @@ namespace VeltaTo
             }
         }
 
-        private void x_Click(object sender, EventArgs e)
+        private void monthButton_Click(object sender, EventArgs e)
         {
             Int32 idPerson = -1;
             Int32 change = 0;
