@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using GARMENIX.Translation.Core;
-using VeltaTo;
 using GARMENIX400nDochazka.Core;
 using GARMENIX400nAdministrator.Core;
 using GARMENIX400nAdministrator.Database;
@@ -254,7 +253,6 @@ namespace VeltaTo
                                     </div>
                                     ";
                             MainContent.Controls.Add(hl);
-                            hl = new Literal();
                         }
 
                         hl = new Literal();
@@ -266,7 +264,7 @@ namespace VeltaTo
                         hl = new Literal();
                         hl.Text = $@"
                             <div class=""large-4 medium-4 hide-for-small-down columns"">
-                                <div class=""panel TADateTime {"text-center"}"">
+                                <div class=""panel TADateTime text-center"">
                                     {((record.Status == null) ? "---" : record.Event.EventDateTime.ToString(rsDateTimeFormat))}
                                 </div>
                             </div>

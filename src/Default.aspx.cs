@@ -232,7 +232,6 @@ namespace VeltaTo
                         IDFolder department = database.LoadIDStromItem(_user.IdFolder);
                         Literal lt = new Literal();
 
-                        lt = new Literal();
                         lt.Text = String.Format(@"
                                <div class=""row"">
                                     <div class=""large-6 medium-6 small-12 columns"">

@@ -48,7 +48,7 @@ namespace VeltaTo
 
                 rsAppTitle = generalContainer.GetValue("AppTitle");
                 rsLoginHeader = container.GetValue("LoginHeader");
-                rsLoginName = container.GetValue("LoginName"); ;
+                rsLoginName = container.GetValue("LoginName");
                 rsLoginNameHelp = container.GetValue("LoginNameHelp");
                 rsPassword = container.GetValue("Password");
                 rsPasswordHelp = container.GetValue("PasswordHelp");
