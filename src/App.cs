@@ -117,8 +117,8 @@ namespace VeltaTo
             {
                 // Only statuses flagged ShowInAPSAdministratorST are kept; an empty result makes
                 // the page show the no-configuration message.
-                List<IDStatus> list1 = database.LoadIDStatusCollection().Cast<IDStatus>().ToList();
-                foreach (IDStatus status in list1)
+                List<IDStatus> allStatuses = database.LoadIDStatusCollection().Cast<IDStatus>().ToList();
+                foreach (IDStatus status in allStatuses)
                 {
                     if (status.ShowInAPSAdministratorST)
                     {
