@@ -145,7 +145,7 @@ namespace GARMENIX400nAdministrator.Database
         {
             List<IDStatus> statuses = new List<IDStatus>();
             Sql.Query(ConnectionString, "select IDStatus, Nazev, BarvaTextu, BarvaPozadi, ZobrazitST from Statusy", r => statuses.Add(
-                new IDStatus(r.GetInt32(0), r.GetString(1), String.Empty, String.Empty, 0, r.GetString(2), r.GetString(3), IDStatus.AccountFlag.None, 0, 0, 0, IDStatus.TermFlag.None)
+                new IDStatus(r.GetInt32(0), r.GetString(1), r.GetString(2), r.GetString(3))
                 {
                     ShowInAPSAdministratorST = r.GetInt32(4) != 0
                 }));

@@ -6,11 +6,7 @@ namespace GARMENIX400nDochazka.Core
     /// <summary>An attendance status (table Statusy); colours are hexadecimal RGB without '#'.</summary>
     public class IDStatus
     {
-        public enum AccountFlag { None = 0 }
-        public enum TermFlag { None = 0 }
-
-        public IDStatus(int id, string name, string shortName, string description, int order, string textColor, string backgroundColor,
-            AccountFlag accountFlag, int accountId, int minMinutes, int maxMinutes, TermFlag termFlag)
+        public IDStatus(int id, string name, string textColor, string backgroundColor)
         {
             Id = id;
             Name = name;
