@@ -231,8 +231,8 @@ namespace VeltaTo
                         // are written into markup.
                         Link.Text = $"{HttpUtility.HtmlEncode(record.Person.Family.ToUpper())} {HttpUtility.HtmlEncode(record.Person.Name)}";
                         Link.CssClass = "button radius expand";
-                        // The person id is kept on the button so that personButton_Click can tell which
-                        // person was chosen.
+                        // The person id is kept on the button so that personButton_Click can tell
+                        // which person was chosen.
                         Link.Attributes.Add("UserId", record.Person.Id.ToString());
                         MainContent.Controls.Add(Link);
 
